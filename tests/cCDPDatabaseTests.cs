@@ -139,9 +139,15 @@ namespace Tests
         }
 
         [Fact]
-        public void CompactKeepsRows()
+        public void CompactShrinksFileAndKeepsRows()
         {
+            // Rows over several pages, then deleted: their pages stay in the file until it is compacted
+            cTestDatabase.Execute(Enumerable.Range(0, 300).Select(i => "INSERT INTO [Passports] ([PassportIssueAuthority]) VALUES ('US Department of State')").ToArray());
+            Assert.True(cDBOperations.TruncateTable("Passports", "PassportId"));
+            long before = new FileInfo("TestData/CDP-Test.sdf").Length;
+
             Assert.True(cDBMaintenance.CompactDatabase());
+            Assert.True(new FileInfo("TestData/CDP-Test.sdf").Length < before);
             Assert.Equal(2, cDBOperations.GetCountry().Rows.Count);
         }
 
