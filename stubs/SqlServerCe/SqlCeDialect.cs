@@ -120,7 +120,8 @@ namespace System.Data.SqlServerCe
                     return DBNull.Value;
 
                 int n = Convert.ToInt32(args[0]);
-                DateTime date = args[1] is DateTime ? (DateTime)args[1] : DateTime.Parse(Convert.ToString(args[1], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+                // SQLite hands dates on as text, GETDATE()'s too
+                DateTime date = DateTime.Parse(Convert.ToString(args[1], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
                 return date.ToString("yyMMdd", CultureInfo.InvariantCulture).PadRight(n).Substring(0, n);
             }
         }
