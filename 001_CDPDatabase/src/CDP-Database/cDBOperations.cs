@@ -328,12 +328,12 @@ namespace CDP_Database
 					return(false);
 				}
 
-				string[] sColumnsNamesToInsert = {"UserName","UserPwd","PwdExpiryDate","PwdChangeAtLogin","IsAppAdmin", "BeginDate", "EndDate"};
-				string[] sColumnsValuesToInsert = {UserName, UserPwd, PwdExpiryDate, PwdChangeAtLogin, IsAppAdmin, BeginDate, EndDate};
+				string[] sColumnsNamesToUpdate = {"UserName","UserPwd","PwdExpiryDate","PwdChangeAtLogin","IsAppAdmin", "BeginDate", "EndDate"};
+				string[] sColumnsValuesToUpdate = {UserName, UserPwd, PwdExpiryDate, PwdChangeAtLogin, IsAppAdmin, BeginDate, EndDate};
 				string sTable = "Users";
 				string sConditionColumnList = "[UserId] = " + UserId;
 				
-				bRetVal = cDBCommandsHelper.commandUpdate(conn, sColumnsNamesToInsert, sColumnsValuesToInsert, sTable, sConditionColumnList); 
+				bRetVal = cDBCommandsHelper.commandUpdate(conn, sColumnsNamesToUpdate, sColumnsValuesToUpdate, sTable, sConditionColumnList); 
 
 			}
 			catch(Exception ex)
